@@ -60,6 +60,8 @@ namespace KFdPgeneBD.Tests
             Assert.Equal("ana", ((object[])datos)[0]);
             Assert.Equal(1, Servidor.ProgramLogin(new object[] { "" }, out datos, out error));
             Assert.Equal("Debe indicar el usuario", error);
+            Host.Close();
+            Assert.Equal(1, Servidor.ProgramLogin(new object[] { "ana" }, out datos, out error));
         }
 
         [Fact]
