@@ -271,9 +271,8 @@ namespace KFdPgeneBD
             try
             {
                 g_data_in = p_data_in;
-                object[] pDataInTmp = (object[])p_data_in;
                 object[] pDataOutTmp;
-                int iReturn = com.ProgramLogin(pDataInTmp, out pDataOutTmp, out p_txtError);
+                int iReturn = com.ProgramLogin((object[])p_data_in, out pDataOutTmp, out p_txtError);
                 p_data_out = pDataOutTmp;
                 return iReturn;
             }
@@ -388,9 +387,8 @@ namespace KFdPgeneBD
         {
             try
             {
-                object[] pArrProgramaInTmp = (object[])pArrPrograma;
                 object[] pDataOutTmp;
-                com.BuscarPathProgramaArreglo(pArrProgramaInTmp, pStParams, pStTipUsua, pStCodUsua, out pDataOutTmp);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOutTmp);
                 pDataOUT = pDataOutTmp;
             }
             catch (FaultException ex)
@@ -415,9 +413,7 @@ namespace KFdPgeneBD
         {
             try
             {
-                object[] pDataInTmp = (object[])pDataIN;
-                Int32 iReturn = com.GenerarRMT(pDataInTmp);
-                return iReturn;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -441,8 +437,7 @@ namespace KFdPgeneBD
         {
             try
             {
-                object[] pDataInTmp = (object[])pDataIN;
-                com.AsignaEmpresa(pDataInTmp);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -466,9 +461,8 @@ namespace KFdPgeneBD
         {
             try
             {
-                object[] arrDato = (object[])pDataIN;
                 object[] dataOut;
-                int iResult = com.EjecutarSQL(arrDato, out dataOut, out pStError);
+                int iResult = com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
                 pDataOUT = dataOut;
                 return iResult;
             }
@@ -479,9 +473,8 @@ namespace KFdPgeneBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] arrDato = (object[])pDataIN;
                 object[] dataOut;
-                int iResult = com.EjecutarSQL(arrDato, out dataOut, out pStError);
+                int iResult = com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
                 pDataOUT = dataOut;
                 return iResult;
 
@@ -489,9 +482,8 @@ namespace KFdPgeneBD
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] arrDato = (object[])pDataIN;
                 object[] dataOut;
-                int iResult = com.EjecutarSQL(arrDato, out dataOut, out pStError);
+                int iResult = com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
                 pDataOUT = dataOut;
                 return iResult;
             }
@@ -509,7 +501,6 @@ namespace KFdPgeneBD
         public void Dispose()
         {
             IClientChannel chanel = com as IClientChannel;
-            ICommunicationObject commChanel = com as ICommunicationObject;
 
             if (com != null)
             {
@@ -519,7 +510,7 @@ namespace KFdPgeneBD
                 }
                 else
                 {
-                    commChanel.Close();
+                    chanel.Close();
                 }
             }
         }
